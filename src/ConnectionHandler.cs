@@ -107,7 +107,7 @@ public class ConnectionHandler : MonoBehaviour
     /// Server values overwrite local prefs, so progress on the server wins over unsynced local
     /// progress. Level is stored under "TotalSpin".
     /// </summary>
-    private void SaveUserData() {
+    public void SaveUserData() {
         PlayerPrefs.SetString("Spinners", Define.currentUser.user.spinner);
         PlayerPrefs.SetInt("Coint", Define.currentUser.user.coin);
         PlayerPrefs.SetInt("TotalSpin", Define.currentUser.user.level);

@@ -150,8 +150,8 @@ public class RequestClient : MonoBehaviour
 
         string userEmail = PlayerPrefs.GetString("Email", string.Empty);
         string userPassword = PlayerPrefs.GetString("Password", string.Empty);
-        userEmail = AppUtils.Decrypt(userEmail, "YOUR_ENCRYPT_KEY");
-        userPassword = AppUtils.Decrypt(userPassword, "YOUR_ENCRYPT_KEY");
+        userEmail = AppUtils.Decrypt(userEmail, "ENCRYPTION_KEY_PLACEHOLDER");
+        userPassword = AppUtils.Decrypt(userPassword, "ENCRYPTION_KEY_PLACEHOLDER");
 
         this.PUT(RestDefine.BASE_URL + RestDefine.UPDATE_USER + Define.currentUser.user.id + RestDefine.UPDATE_PASSWORD, post, userEmail, userPassword, onComplete);
     }

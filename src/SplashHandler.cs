@@ -118,7 +118,7 @@ public class SplashHandler : MonoBehaviour
         // screen instead of the server.
         if (!string.IsNullOrEmpty(storeToken))
         {
-            storeToken = AppUtils.Decrypt(storeToken, "<ENCRYPTION_KEY>");
+            storeToken = AppUtils.Decrypt(storeToken, "ENCRYPTION_KEY_PLACEHOLDER");
             RequestClient.Instance.AuthenticateFacebook(storeToken, (success, data, responseCode) =>
             {
                 if (success)
@@ -170,8 +170,8 @@ public class SplashHandler : MonoBehaviour
         // screen.
         if (!string.IsNullOrEmpty(storeEmail) && !string.IsNullOrEmpty(storePassword))
         {
-            storeEmail = AppUtils.Decrypt(storeEmail, "<ENCRYPTION_KEY>");
-            storePassword = AppUtils.Decrypt(storePassword, "<ENCRYPTION_KEY>");
+            storeEmail = AppUtils.Decrypt(storeEmail, "ENCRYPTION_KEY_PLACEHOLDER");
+            storePassword = AppUtils.Decrypt(storePassword, "ENCRYPTION_KEY_PLACEHOLDER");
             RequestClient.Instance.Authenticate(storeEmail, storePassword, (success, data, responseCode) =>
             {
                 if (success)

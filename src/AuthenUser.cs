@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class AuthenUser
+{
+    public string token;
+    public User user;
+}
