@@ -82,8 +82,10 @@ namespace UnityEngine
             {
                 Call(m, "Update");
             }
-            for (int n = mainThread.Count; n > 0 && mainThread.TryDequeue(out Action action); n--)
+            Action queued;
+            for (int n = mainThread.Count; n > 0 && mainThread.TryDequeue(out queued); n--)
             {
+                Action action = queued;
                 Wait(() => { action(); return true; });
             }
             RunWaits(waiting);
@@ -106,7 +108,7 @@ namespace UnityEngine
             fresh.ForEach(Awake);
             fresh.ForEach(m => Call(m, "OnEnable"));
             Scene = name;
-            Debug.Log("Scene " + name + " loaded at " + Time.ToString("0.00") + "s");
+            Debug.Log("Scene " + name + " loaded at " + Time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "s");
         }
 
         static IEnumerable<MonoBehaviour> Scripts()
@@ -222,6 +224,7 @@ namespace UnityEngine
     }
 
     /// <summary>A destroyed object compares equal to null, as in Unity.</summary>
+#pragma warning disable CS0660, CS0661
     public class Object
     {
         internal bool destroyed;
@@ -261,16 +264,6 @@ namespace UnityEngine
         static Object Alive(Object o)
         {
             return ReferenceEquals(o, null) || o.IsDestroyed ? null : o;
-        }
-
-        public override bool Equals(object other)
-        {
-            return base.Equals(other);
-        }
-
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
         }
     }
 
