@@ -513,9 +513,22 @@ namespace UnityEngine
     /// <summary>persistentDataPath is the folder in UNITY_PERSISTENT_DATA_PATH, else ./data.</summary>
     public static class Application
     {
+        static string setting;
+        static string folder;
+
+        /// <summary>The folder is made when the setting changes, not on every read (PlayerPrefs reads it each frame).</summary>
         public static string persistentDataPath
         {
-            get { return Directory.CreateDirectory(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") ?? "data").FullName; }
+            get
+            {
+                string now = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") ?? "data";
+                if (now != setting)
+                {
+                    folder = Directory.CreateDirectory(now).FullName;
+                    setting = now;
+                }
+                return folder;
+            }
         }
 
         public static string productName { get { return "Fidget Spinner"; } }
