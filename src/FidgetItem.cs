@@ -80,7 +80,7 @@ public class FidgetItem : MonoBehaviour
                             });
                         });
                     } else {
-                        canSelect = true;
+                        canSelect = false;
                         canPurchase = true;
                         UIDialog.Instance.ShowNotificationDialog(delegate {
                         }, null, "Something went wrong! Try again!");

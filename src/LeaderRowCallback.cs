@@ -52,12 +52,14 @@ public class LeaderRowCallback : MonoBehaviour {
                 // Only web downloads are saved to filePath as the local copy.
                 File.WriteAllBytes(filePath, www.bytes);
             }
-            avatar.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0f, 0f));
+            Texture2D texture = www.texture;
+            avatar.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0f, 0f));
         } else {
             // A local copy that fails to load is deleted.
             if (!isWeb) {
                 File.Delete(filePath);
             }            
         }
+        www.Dispose();
     }
 }

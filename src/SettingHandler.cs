@@ -279,7 +279,8 @@ public class SettingHandler : MonoBehaviour
                 System.IO.File.WriteAllBytes(filePath, www.bytes);
             }
 
-            avatar.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+            Texture2D texture = www.texture;
+            avatar.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
         }
         else
         {
@@ -290,6 +291,7 @@ public class SettingHandler : MonoBehaviour
 
             Debug.Log("WWW ERROR " + www.error);
         }
+        www.Dispose();
     }
 
     /// <summary>

@@ -756,7 +756,7 @@ namespace UnityEngine
     }
 
     /// <summary>Loads at once, from http through UnityWebRequest.MessageHandler or from a file:// path.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public byte[] bytes;
         public string error;
@@ -787,6 +787,11 @@ namespace UnityEngine
         public Texture2D texture
         {
             get { return new Texture2D(BinaryPrimitives.ReadInt32BigEndian(bytes.AsSpan(16)), BinaryPrimitives.ReadInt32BigEndian(bytes.AsSpan(20))); }
+        }
+
+        public void Dispose()
+        {
+            bytes = null;
         }
     }
 

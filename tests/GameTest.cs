@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -13,6 +17,14 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string data = Directory.CreateTempSubdirectory().FullName;
     readonly StringWriter log = new StringWriter();
+
+    protected class Refusing : HttpMessageHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError));
+        }
+    }
 
     protected GameTest()
     {

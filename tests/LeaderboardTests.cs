@@ -1,23 +1,12 @@
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
 
 public class LeaderboardTests : GameTest
 {
-    class Refusing : HttpMessageHandler
-    {
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-        {
-            return Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError));
-        }
-    }
-
     void Players()
     {
         string[] users = { "\"1\",\"name\":\"Lee\",\"level\":350,\"best_score\":999,\"coin\":10", "\"2\",\"name\":\"Max\",\"level\":50,\"best_score\":1500,\"coin\":5000",

@@ -65,6 +65,17 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void AFidgetWhosePaymentFailsCannotBeSelected()
+    {
+        SignUp();
+        Billing.Paid = true;
+        Tap("Shop/Coin0 BuyCoin 0", "Setting ShowSetting true", "20/Content/Item0 PurchaseFidget");
+        UnityEngine.Networking.UnityWebRequest.MessageHandler = new Refusing();
+        Tap("UIDialog OnOk", "UIDialog OnOk", "20/Content/Item0 OnSelectFidget");
+        Assert.Equal("Fidget/0/0", GameObject.Find("Spinner").GetComponent<UnityEngine.UI.Image>().sprite.name);
+    }
+
+    [Fact]
     public void BuyingWithTooFewCoinsChangesNothing()
     {
         PlayOffline();
