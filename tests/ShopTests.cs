@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Networking;
 using Xunit;
 
 public class ShopTests : GameTest
@@ -70,8 +71,10 @@ public class ShopTests : GameTest
         SignUp();
         Billing.Paid = true;
         Tap("Shop/Coin0 BuyCoin 0", "Setting ShowSetting true", "20/Content/Item0 PurchaseFidget");
-        UnityEngine.Networking.UnityWebRequest.MessageHandler = new Refusing();
-        Tap("UIDialog OnOk", "UIDialog OnOk", "20/Content/Item0 OnSelectFidget");
+        UnityWebRequest.MessageHandler = new Refusing();
+        Tap("UIDialog OnOk");
+        Assert.Equal("Something went wrong! Try again!", Text("Dialog/Message"));
+        Tap("UIDialog OnOk", "20/Content/Item0 OnSelectFidget");
         Assert.Equal("Fidget/0/0", GameObject.Find("Spinner").GetComponent<UnityEngine.UI.Image>().sprite.name);
     }
 
