@@ -300,16 +300,14 @@ public class SettingHandler : MonoBehaviour
     /// </summary>
     WWW GetCachedWWW(string url)
     {
-        string hashString = Application.persistentDataPath;
-        hashString += "/" + AppUtils.GetHashInt(url);
-        string newFilenameWithPath = hashString;
+        string filePath = Application.persistentDataPath;
+        filePath += "/" + AppUtils.GetHashInt(url);
         WWW www;
-        bool useCached = false;
-        useCached = System.IO.File.Exists(hashString);
+        bool useCached = System.IO.File.Exists(filePath);
         if (useCached)
         {
             //Check time we've cached this file, force re-download every x hours
-            System.DateTime t = System.IO.File.GetLastWriteTimeUtc(hashString);
+            System.DateTime t = System.IO.File.GetLastWriteTimeUtc(filePath);
             System.DateTime n = System.DateTime.UtcNow;
             double hrs = n.Subtract(t).TotalHours;
             // After 300 hours (12.5 days) the cached copy is ignored and fetched again.
@@ -320,7 +318,7 @@ public class SettingHandler : MonoBehaviour
         }
         if (useCached)
         {
-            string localurl = "file:///" + newFilenameWithPath;
+            string localurl = "file:///" + filePath;
             Debug.Log("TRYING FROM CACHE " + url + "  file " + localurl);
             www = new WWW(localurl);
         }
@@ -328,7 +326,7 @@ public class SettingHandler : MonoBehaviour
         {
             www = new WWW(url);
         }
-        StartCoroutine(GetUserAvatar(www, hashString, !useCached));
+        StartCoroutine(GetUserAvatar(www, filePath, !useCached));
 
         return www;
     }
