@@ -23,21 +23,21 @@ public class LeaderRowCallback : MonoBehaviour {
     /// </summary>
     private void ScrollCellIndex(int idx) {
         if (Define.mBestScores != null) {
-            User user = Define.mBestScores.ElementAt<User>(idx);
-            rank.text = (idx + 1).ToString() + string.Empty;
+            User user = Define.mBestScores.ElementAt(idx);
+            rank.text = (idx + 1).ToString();
             userName.text = user.name;            
             float percent;
             level.text = "Lv." + AppUtils.GetLevel(user.level, out percent);
             var c = user.best_score;
             // For example, 1500 shows "1.50K" and 2500000 shows "2.50M".
             if (c < 1000) {
-                coin.text = c.ToString() + string.Empty;
+                coin.text = c.ToString();
             } else if (c < 1000000) {
-                coin.text = (((c * 1f) / 1000f)).ToString("F2") + "K";
+                coin.text = (c / 1000f).ToString("F2") + "K";
             } else if (c < 1000000000) {
-                coin.text = (((c * 1f) / 1000000f)).ToString("F2") + "M";
+                coin.text = (c / 1000000f).ToString("F2") + "M";
             } else {
-                coin.text = (((c * 1f) / 1000000000f)).ToString("F2") + "B";
+                coin.text = (c / 1000000000f).ToString("F2") + "B";
             }
             AppUtils.GetCachedWWW(user.picture, (www, filePath, useWeb) => {
                 StartCoroutine(GetUserAvatar(www, filePath, useWeb));
